@@ -135,6 +135,10 @@ namespace Talrarel.H2221.Updater
         updateStatus("Tried to execute '" + fileName + " " + args + "' but failed with: " + ex.Message);
         return -1;
       }
+      finally
+      {
+        p.Dispose();
+      }
     }
   }
 }
