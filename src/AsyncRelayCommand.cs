@@ -24,7 +24,7 @@ namespace Talrarel.H2221.Updater
 
     public event EventHandler CanExecuteChanged;
 
-    public bool CanExecute(object a)
+    public bool CanExecute(object parameter)
     {
       return !IsExecuting;
     }
@@ -49,7 +49,7 @@ namespace Talrarel.H2221.Updater
           .ContinueWith(OnStoppedExecuting, TaskContinuationOptions.ExecuteSynchronously);
     }
 
-    private void OnStoppedExecuting(Task a)
+    private void OnStoppedExecuting(Task task)
     {
       lock (_gate)
       {

@@ -23,7 +23,7 @@ namespace Talrarel.H2221.Updater
       var vm = new MainWindowViewmodel(
           "H-2221 Firmware " + version + " updater",
           new AsyncRelayCommand(
-            a => dispatcher.Invoke(a),
+            action => dispatcher.Invoke(action),
             () =>
             {
               // Each step returns at the first nonzero exit code, so flashing follows only a

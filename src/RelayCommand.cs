@@ -27,12 +27,12 @@ namespace Talrarel.H2221.Updater
 
     public event EventHandler CanExecuteChanged;
 
-    public bool CanExecute(object a)
+    public bool CanExecute(object parameter)
     {
       return _canExecute();
     }
 
-    public void Execute(object a)
+    public void Execute(object parameter)
     {
       // The condition is checked again, so direct calls bypassing the button still respect it.
       if (_canExecute())

@@ -21,9 +21,9 @@ namespace Talrarel.H2221.Updater.Tests
       var vm = new MainWindowViewmodel(
           "title",
           new AsyncRelayCommand(
-            a =>
+            action =>
             {
-              a();
+              action();
               stopped.Set();
             },
             () =>
@@ -56,9 +56,9 @@ namespace Talrarel.H2221.Updater.Tests
       var stopped = new ManualResetEventSlim();
       var runs = 0;
       var command = new AsyncRelayCommand(
-          a =>
+          action =>
           {
-            a();
+            action();
             stopped.Set();
           },
           () =>
@@ -86,10 +86,10 @@ namespace Talrarel.H2221.Updater.Tests
       var inDispatcher = false;
       var raisedInDispatcher = new List<bool>();
       var command = new AsyncRelayCommand(
-          a =>
+          action =>
           {
             inDispatcher = true;
-            a();
+            action();
             stopped.Set();
           },
           () => throw new InvalidOperationException());
