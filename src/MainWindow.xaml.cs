@@ -46,7 +46,7 @@ namespace Talrarel.H2221.Updater
 
               if (Execute(
                   "dfu-programmer",
-                  string.Concat(@"at32uc3a1512 flash --suppress-bootloader-mem ", fileName),
+                  @"at32uc3a1512 flash --suppress-bootloader-mem " + fileName,
                   s =>
                   {
                     if (!string.IsNullOrEmpty(s))
